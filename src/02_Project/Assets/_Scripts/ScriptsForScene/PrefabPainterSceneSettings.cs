@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public enum InteractionType : int
+{
+    Chair_View = 0,
+    Screen_UI = 1
+}
+
+namespace nTools.PrefabPainter
+{
+    public class PrefabPainterSceneSettings : MonoBehaviour
+    {
+        public GameObject parentForPrefabs;
+
+    }
+}
