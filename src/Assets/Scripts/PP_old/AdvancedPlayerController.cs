@@ -53,7 +53,7 @@ public class AdvancedPlayerController : MonoBehaviour
 
     private bool isInspecting = false;
     private bool isTransitioning = false;
-    private InteractionType currentInteractionType = InteractionType.StaticObject;
+    private InteractionType currentInteractionType = InteractionType.Chair_View;
     private CharacterController controller;
     private Vector3 velocity;
     private float xRotation = 0f;
@@ -316,7 +316,7 @@ public class AdvancedPlayerController : MonoBehaviour
         float mouseX = currentMouseDelta.x * mouseSensitivity;
         float mouseY = currentMouseDelta.y * mouseSensitivity;
 
-        if (isInspecting && currentInteractionType == InteractionType.StaticObject)
+        if (isInspecting && currentInteractionType == InteractionType.Chair_View)
         {
             // Pokud na pozici sedí [OfficeView]
             if (currentView != null)
@@ -563,6 +563,12 @@ public class AdvancedPlayerController : MonoBehaviour
             if (door != null)
             {
                 door.ToggleDoor();
+                return;
+            }
+            TubeDoor tubeDoor = hit.collider.GetComponentInParent<TubeDoor>();
+            if (tubeDoor != null)
+            {
+                tubeDoor.ToggleDoor();
                 return;
             }
             DiagonalSlider slider = hit.collider.GetComponentInParent<DiagonalSlider>();
