@@ -38,4 +38,34 @@ public abstract class Scene : IDisposable
         cam.tag = "MainCamera";
         return cam;
     }
+
+    // The player as the sector holds it: a CharacterController body tagged Player, standing on a
+    // floor, with the main camera at eye height (1.6) and a hold point in front of the camera.
+    protected static AdvancedPlayerController Player(Vector3 position = default)
+    {
+        Box(Make("Floor", new Vector3(0f, -0.5f, 0f)), new Vector3(100f, 1f, 100f));
+        var body = Make("Player", position);
+        body.SetActive(false);
+        body.tag = "Player";
+        body.layer = LayerMask.NameToLayer("Player");
+        var controller = body.AddComponent<CharacterController>();
+        controller.center = new Vector3(0f, 1f, 0f);
+        var player = body.AddComponent<AdvancedPlayerController>();
+        var cam = MainCamera(new Vector3(0f, 1.6f, 0f));
+        cam.transform.SetParent(body.transform, false);
+        player.playerCamera = cam.transform;
+        player.holdPoint = Make("HoldPoint", new Vector3(0f, 0f, 0.5f), cam.transform).transform;
+        player.crosshairObject = Make("Crosshair");
+        body.SetActive(true);
+        Host.Step();
+        return player;
+    }
+
+    // Turns the player's body so that the camera's ray (level, at eye height) passes through the point.
+    protected static void Face(AdvancedPlayerController player, Vector3 point)
+    {
+        Vector3 d = point - player.playerCamera.position;
+        d.y = 0f;
+        player.transform.rotation = Quaternion.LookRotation(d);
+    }
 }
