@@ -93,7 +93,7 @@ namespace UnityEngine
         public static Resolution currentResolution => Res(width, height);
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
         static Resolution Res(int w, int h) => new Resolution { width = w, height = h };
-        internal static void Reset() { SetResolution(1920, 1080, true); fullScreenMode = FullScreenMode.FullScreenWindow; }
+        internal static void Reset() { SetResolution(1920, 1080, false); fullScreenMode = FullScreenMode.Windowed; }
         static Screen() => Reset();
     }
 
@@ -164,7 +164,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        Material instance;
+        [NonSerialized] Material instance;
         public bool enabled = true;
         public Material sharedMaterial;
         public Material material
@@ -228,7 +228,7 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        double startedAt = -1;
+        [NonSerialized] double startedAt = -1;
         public AudioClip clip;
         public bool loop;
         public bool playOnAwake = true;
@@ -236,7 +236,7 @@ namespace UnityEngine
         public float volume = 1f, pitch = 1f, spatialBlend, minDistance = 1f, maxDistance = 500f;
         public AudioRolloffMode rolloffMode;
         /// <summary>Every clip this source started, in order (stand-in only, for the host to read).</summary>
-        public List<AudioClip> played = new List<AudioClip>();
+        [NonSerialized] public List<AudioClip> played = new List<AudioClip>();
 
         double Elapsed => Time.unscaledTimeAsDouble - startedAt;
         public bool isPlaying => startedAt >= 0 && clip != null && (loop || Elapsed < clip.length);

@@ -191,7 +191,9 @@ namespace UnityEngine
                 {
                     Collider a = colliders[i], b = colliders[j];
                     if (!(a.isTrigger || b.isTrigger) || !(a.Moving || b.Moving)) continue;
-                    if (a.transform.root == b.transform.root && a.GetComponentInParent<Rigidbody>() == b.GetComponentInParent<Rigidbody>()) continue;
+                    // Colliders of one rigidbody don't meet.
+                    Rigidbody body = a.GetComponentInParent<Rigidbody>();
+                    if (body != null && body == b.GetComponentInParent<Rigidbody>()) continue;
                     if (Overlap(a, b)) now.Add((a, b));
                 }
             foreach (var pair in now.Where(p => !touching.Contains(p)).ToList()) Notify(pair, "OnTriggerEnter");
