@@ -6,7 +6,7 @@ using UnityEngine.InputSystem;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Space, Return, Escape, E, C, W, A, S, D, Alpha1, Alpha2, Alpha3, UpArrow, DownArrow, LeftArrow, RightArrow }
+    public enum KeyCode { None, Space, Escape, E, Alpha1, Alpha2, UpArrow, DownArrow, LeftArrow, RightArrow }
 
     public static class Input
     {
@@ -16,10 +16,8 @@ namespace UnityEngine
 
         static Key Map(KeyCode k) => k switch
         {
-            KeyCode.Return => Key.Enter,
             KeyCode.Alpha1 => Key.Digit1,
             KeyCode.Alpha2 => Key.Digit2,
-            KeyCode.Alpha3 => Key.Digit3,
             _ => Enum.Parse<Key>(k.ToString())
         };
 
@@ -66,7 +64,7 @@ namespace UnityEngine
 
 namespace UnityEngine.InputSystem
 {
-    public enum Key { None, Space, Enter, Escape, A, B, C, D, E, F, Q, R, S, W, Digit1, Digit2, Digit3, UpArrow, DownArrow, LeftArrow, RightArrow }
+    public enum Key { None, Space, Enter, Escape, A, C, D, E, Q, S, W, Digit1, Digit2, UpArrow, DownArrow, LeftArrow, RightArrow }
 
     public class ButtonControl
     {

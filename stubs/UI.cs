@@ -17,7 +17,6 @@ namespace UnityEngine.Events
     {
         internal List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() => listeners.Clear();
-        public int GetListenerCount() => listeners.Count;
         internal UnityEventBase Copy()
         {
             var copy = (UnityEventBase)MemberwiseClone();
@@ -132,7 +131,7 @@ namespace TMPro
     using UnityEngine;
     using UnityEngine.UI;
 
-    public enum TextAlignmentOptions { Left, Center, Right }
+    public enum TextAlignmentOptions { Left, Center }
 
     public class TextMeshProUGUI : Graphic
     {
