@@ -45,7 +45,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        bool active = true;
+        internal bool active = true;
 
         public string tag = "Untagged";
         public int layer;
