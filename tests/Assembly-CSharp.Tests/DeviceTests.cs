@@ -195,10 +195,8 @@ public class DeviceTests : Scene
         var display = Make("Display").AddComponent<RectTransform>(); display.sizeDelta = new Vector2(300f, 50f);
         radio.displayText = Add<TextMeshProUGUI>("Text", default, display);
         radio.advisorVoiceSource = Add<AudioSource>("Advisor"); radio.quickReactionClip = Clip();
-        var subtitles = Make("Subtitles"); subtitles.SetActive(false);
-        var manager = subtitles.AddComponent<SubtitleManager>();
-        manager.subtitlePanel = Make("Panel"); manager.subtitleText = Add<TextMeshProUGUI>("Subtitle");
-        subtitles.SetActive(true); go.SetActive(true);
+        var manager = Subtitles();
+        go.SetActive(true);
         Host.Step();
         Host.Run(radio.radioStartDelay);
         Assert.True(radio.radioSource.isPlaying && radio.radioSource.clip == radio.playlist[0]);

@@ -79,10 +79,7 @@ public class PlayerTests : Scene
     public void ChairViewTurnsWithinItsLimitsAndSpaceStandsUp()
     {
         var player = Player();
-        var hints = Make("Hints"); hints.SetActive(false);
-        var hint = hints.AddComponent<HintManager>();
-        hint.hintPanel = Make("HintPanel"); hint.hintText = Add<TextMeshProUGUI>("HintText");
-        hints.SetActive(true);
+        var hint = Hints();
         var button = Add<PhysicalButton>("Button", new Vector3(5f, 0f, 0f));
         int pressed = 0;
         button.shortcutKey = Key.Q; button.onPressed.AddListener(() => pressed++);
@@ -277,10 +274,7 @@ public class PlayerTests : Scene
     public void GameStartPlaysTheIntroThenFreesThePlayer()
     {
         var player = Player();
-        var subtitles = Make("Subtitles"); subtitles.SetActive(false);
-        var subtitle = subtitles.AddComponent<SubtitleManager>();
-        subtitle.subtitlePanel = Make("SubtitlePanel"); subtitle.subtitleText = Add<TextMeshProUGUI>("SubtitleText");
-        subtitles.SetActive(true);
+        var subtitle = Subtitles();
         var root = Make("GameStart"); root.SetActive(false);
         var start = root.AddComponent<GameStartManager>();
         start.introTimeline = Add<PlayableDirector>("Timeline");

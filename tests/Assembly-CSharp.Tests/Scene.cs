@@ -39,6 +39,27 @@ public abstract class Scene : IDisposable
         return cam;
     }
 
+    // The subtitle bar and the hint panel as the sector's canvas holds them.
+    protected static SubtitleManager Subtitles()
+    {
+        var go = Make("Subtitles"); go.SetActive(false);
+        var subs = go.AddComponent<SubtitleManager>();
+        subs.subtitlePanel = Make("Panel", default, go.transform);
+        subs.subtitleText = Add<TMPro.TextMeshProUGUI>("Text", default, subs.subtitlePanel.transform);
+        go.SetActive(true);
+        return subs;
+    }
+
+    protected static HintManager Hints()
+    {
+        var go = Make("Hints"); go.SetActive(false);
+        var hints = go.AddComponent<HintManager>();
+        hints.hintPanel = Make("HintPanel", default, go.transform);
+        hints.hintText = Add<TMPro.TextMeshProUGUI>("HintText", default, hints.hintPanel.transform);
+        go.SetActive(true);
+        return hints;
+    }
+
     // The player as the sector holds it: a CharacterController body tagged Player, standing on a
     // floor, with the main camera at eye height (1.6) and a hold point in front of the camera.
     protected static AdvancedPlayerController Player(Vector3 position = default)

@@ -6,17 +6,6 @@ using Xunit;
 
 public class StoryTests : Scene
 {
-    // The subtitle bar as the sector's canvas holds it.
-    static SubtitleManager Subtitles()
-    {
-        var go = Make("Subtitles"); go.SetActive(false);
-        var subs = go.AddComponent<SubtitleManager>();
-        subs.subtitlePanel = Make("Panel", default, go.transform);
-        subs.subtitleText = Add<TextMeshProUGUI>("Text", default, subs.subtitlePanel.transform);
-        go.SetActive(true);
-        return subs;
-    }
-
     static float Alpha(SubtitleManager s) => s.subtitlePanel.GetComponent<CanvasGroup>().alpha;
 
     [Fact]
@@ -185,11 +174,7 @@ public class StoryTests : Scene
     [Fact]
     public void HintsFadeAndTheIconPopsBobsAndHides()
     {
-        var hm = Make("Hints"); hm.SetActive(false);
-        var hints = hm.AddComponent<HintManager>();
-        hints.hintPanel = Make("HintPanel", default, hm.transform);
-        hints.hintText = Add<TextMeshProUGUI>("HintText", default, hints.hintPanel.transform);
-        hm.SetActive(true);
+        var hints = Hints();
         var cam = MainCamera();
         cam.transform.rotation = Quaternion.Euler(0f, 30f, 0f);
         var iconGo = Make("Icon", new Vector3(0f, 1f, 3f)); iconGo.SetActive(false);
