@@ -184,17 +184,15 @@ namespace UnityEngine
             foreach (var rb in Host.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
                 rb.Step(dt);
 
-            var colliders = All().ToList();
+            var colliders = All().Select(c => (c, moving: c.Moving, body: c.GetComponentInParent<Rigidbody>())).ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
-                    Collider a = colliders[i], b = colliders[j];
-                    if (!(a.isTrigger || b.isTrigger) || !(a.Moving || b.Moving)) continue;
-                    // Colliders of one rigidbody don't meet.
-                    Rigidbody body = a.GetComponentInParent<Rigidbody>();
-                    if (body != null && body == b.GetComponentInParent<Rigidbody>()) continue;
-                    if (Overlap(a, b)) now.Add((a, b));
+                    var (a, b) = (colliders[i], colliders[j]);
+                    if (!(a.c.isTrigger || b.c.isTrigger) || !(a.moving || b.moving)) continue;
+                    if (a.body != null && a.body == b.body) continue; // colliders of one rigidbody don't meet
+                    if (Overlap(a.c, b.c)) now.Add((a.c, b.c));
                 }
             foreach (var pair in now.Where(p => !touching.Contains(p)).ToList()) Notify(pair, "OnTriggerEnter");
             foreach (var pair in touching.Where(p => !now.Contains(p) && p.Item1.Live && p.Item2.Live).ToList()) Notify(pair, "OnTriggerExit");
