@@ -64,10 +64,10 @@ static class Program
         for (float t = 0f; t < seconds; t += 0.02f)
         {
             Host.Step();
-            Watch("subtitle", subtitle != null && subtitle && subtitle.gameObject.activeInHierarchy ? subtitle.text : "");
-            Watch("radio", radio != null && radio ? radio.text : "");
-            Watch("hint", hint != null && hint && hint.gameObject.activeInHierarchy ? hint.text : "");
-            Watch("balance", balance != null && balance ? balance.text : "");
+            Watch("subtitle", subtitle && subtitle.gameObject.activeInHierarchy ? subtitle.text : "");
+            Watch("radio", radio ? radio.text : "");
+            Watch("hint", hint && hint.gameObject.activeInHierarchy ? hint.text : "");
+            Watch("balance", balance ? balance.text : "");
         }
     }
 
