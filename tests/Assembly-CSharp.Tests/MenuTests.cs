@@ -241,8 +241,15 @@ public class MenuTests : Scene
         Assert.Equal(hover.clickImagePulseColor, hover.buttonImage.color);
         Run(0.1f + hover.clickFadeBackDuration + 0.04f);
         Assert.Equal(hover.hoverImageColor, hover.buttonImage.color);
-        hover.enabled = false;
+        hover.OnPointerExit(Pointer);
+        Run(hover.transitionDuration + 0.02f);
+        hover.OnPointerEnter(Pointer);
+        Step();
+        root.SetActive(false);
         Assert.Equal(hover.defaultTextColor, hover.buttonText.color);
+        root.SetActive(true);
+        Run(hover.transitionDuration);
+        Assert.Equal(hover.defaultImageColor, hover.buttonImage.color);
 
         SceneManager.LoadScene("Sector");
         Step();
@@ -282,9 +289,9 @@ public class MenuTests : Scene
         changer.OnPointerExit(Pointer);
         Assert.Null(CursorTexture);
         changer.OnPointerEnter(Pointer);
-        changer.enabled = false;
+        changer.gameObject.SetActive(false);
         Assert.Null(CursorTexture);
-        changer.enabled = true;
+        changer.gameObject.SetActive(true);
         pause.PauseGame();
         changer.OnPointerEnter(Pointer);
         Assert.Null(CursorTexture);
