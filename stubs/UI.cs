@@ -91,7 +91,12 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        public void OnPointerClick(PointerEventData eventData) { if (isActiveAndEnabled && interactable) onClick.Invoke(); }
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            for (var t = transform; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>() is CanvasGroup group && !group.interactable) return;
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
     }
 
     public class Slider : Selectable
