@@ -255,12 +255,10 @@ public class PlayerTests : Scene
         Press(Key.E);
         Run(0.5f);
         Assert.True(progress.gameObject.activeSelf && progress.fillAmount > 0.2f);
-        Face(player, empty);
+        Face(player, item);
         Step();
         Assert.False(progress.gameObject.activeSelf);
         Release(Key.E);
-
-        Face(player, item);
         Click();
         Face(player, socket.position);
         Run(0.5f);

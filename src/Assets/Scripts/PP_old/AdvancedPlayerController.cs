@@ -406,6 +406,12 @@ public class AdvancedPlayerController : MonoBehaviour
                 }
             }
 
+            if (lastBox != null && hit.collider.GetComponent<BoxOpener>() != lastBox)
+            {
+                lastBox.OnHoverEnd();
+                lastBox = null;
+            }
+
             // Rozšířená detekce pro schování
             if(hit.collider.GetComponent<PhysicalButton>() != null)
             {
