@@ -209,6 +209,8 @@ public class DeviceTests : Scene
         Assert.Same(radio.playlist[2], radio.radioSource.clip);
         radio.PlayNextSong();
         Assert.Same(radio.playlist[0], radio.radioSource.clip);
+        Host.Run(60.1f);
+        Assert.True(radio.radioSource.isPlaying && radio.radioSource.clip == radio.playlist[1]);
 
         SectorIntroVoice.IntroFinished = true; SectorIntroVoice.TimeWhenIntroFinished = Time.time;
         radio.ToggleRadioOnOff();

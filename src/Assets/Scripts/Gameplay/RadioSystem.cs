@@ -72,14 +72,14 @@ public class RadioSystem : MonoBehaviour
 
     void Update()
     {
-        if (isRadioOn && radioSource.isPlaying)
+        if (isRadioOn)
         {
             if (!radioSource.isPlaying && radioSource.time == 0 && radioSource.clip != null)
             {
                 PlayNextSong();
             }
 
-            if (displayText != null && textRect != null)
+            if (radioSource.isPlaying && displayText != null && textRect != null)
             {
                 textRect.anchoredPosition -= new Vector2(scrollSpeed * Time.deltaTime, 0);
                 
