@@ -137,10 +137,11 @@ public class MenuTests : Scene
         menu.CloseSettings();
         Shown(true, menu.pauseMenuCanvas);
         Shown(false, menu.mainMenuCanvas);
+        menu.OpenSettings();
 
         Tap(Key.Escape);
         Assert.True(Time.timeScale == 1f && !Cursor.visible);
-        Shown(false, menu.depthOfFieldEffect, menu.pauseMenuCanvas);
+        Shown(false, menu.depthOfFieldEffect, menu.pauseMenuCanvas, menu.settingsMenuCanvas);
 
         menu.QuitGame();
         Assert.True(QuitRequested);

@@ -125,6 +125,7 @@ public class MainMenuManager : MonoBehaviour
         Time.timeScale = 1f; 
         
         if (pauseMenuCanvas != null) pauseMenuCanvas.SetActive(false);
+        if (settingsMenuCanvas != null) settingsMenuCanvas.SetActive(false);
         if (inGameHUD != null) inGameHUD.SetActive(true);
         
         // Ostrost zpět při odpauzování
