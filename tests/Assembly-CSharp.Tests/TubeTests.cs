@@ -30,12 +30,17 @@ public class TubeTests : Scene
         Player();
         var holder = Make("Holder", new Vector3(0.5f, 1.6f, 2.5f)); holder.tag = "Holder";
         var capsule = Capsule(new Vector3(0f, 1.6f, 2f));
+        capsule.GetComponent<Rigidbody>().useGravity = false; // on the table
         var lid = capsule.lidScript = Add<CapsuleLid>("Lid", new Vector3(0f, 0.2f, 0f), capsule.transform);
         Host.Step();
+        Assert.False(capsule.isSnapped); // the holder is beyond snapDistance
         lid.ToggleLid(); Host.Run(1f);
         Assert.InRange(Quaternion.Angle(Quaternion.identity, lid.transform.localRotation), 119f, 121f);
 
         Host.SetMousePosition(new Vector2(960f, 540f));
+        Host.PressMouse(1); Host.Step();
+        Host.ReleaseMouse(1); Host.Run(capsule.snapDuration);
+        Assert.False(capsule.isSnapped || capsule.transform.position == holder.transform.position);
         Host.PressMouse(1); Host.Step();
         Assert.True(capsule.isDragging);
         Host.SetMousePosition(new Vector2(1160f, 540f));

@@ -52,7 +52,7 @@ public class DraggableItem : MonoBehaviour
 
         FindClosestHolder();
 
-        if (activeHolder != null)
+        if (activeHolder != null && Vector3.Distance(transform.position, activeHolder.position) <= snapDistance)
         {
             isSnapped = true;
             rb.isKinematic = true;
@@ -189,7 +189,7 @@ public class DraggableItem : MonoBehaviour
 
         rb.linearVelocity = rb.linearVelocity * 0.1f;
 
-        if (activeHolder != null)
+        if (activeHolder != null && Vector3.Distance(transform.position, activeHolder.position) <= snapDistance)
         {
             StartCoroutine(SnapToTargetBezier(activeHolder));
         }
