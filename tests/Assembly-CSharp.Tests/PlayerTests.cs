@@ -141,6 +141,37 @@ public class PlayerTests : Scene
     }
 
     [Fact]
+    public void AViewEnteredFromAScreenHandsItsInputBackOnReturn()
+    {
+        var player = Player();
+        var hint = Hints();
+        var screen = View(3f, 3f, InteractionType.Screen_UI);
+        var pc = screen.linkedComputer = Add<ComputerInterface>("PC");
+        pc.interfaceLayer = Make("Interface");
+        pc.tabImages = new[] { Add<Image>("Tab1"), Add<Image>("Tab2") };
+        var button = Add<PhysicalButton>("Button", new Vector3(5f, 0f, 0f));
+        int pressed = 0;
+        button.shortcutKey = Key.Q; button.onPressed.AddListener(() => pressed++);
+        screen.linkedButtons = new[] { button };
+        View(5f, 4.2f, InteractionType.Chair_View);
+        Run(0.5f);
+        pc.interfaceLayer.SetActive(false);
+        Sit(player);
+        Sit(player);
+        Assert.True(player.transform.position == Seat(4.2f));
+        Tap(Key.RightArrow);
+        Assert.Equal(pc.selectedColor, pc.tabImages[0].color);
+
+        Sit(player, false);
+        Assert.True(player.transform.position == Seat(3f) && Cursor.visible && Cursor.lockState == CursorLockMode.None);
+        Assert.False(player.crosshairObject.activeSelf);
+        Tap(Key.RightArrow); Tap(Key.Q);
+        Assert.Equal(pc.selectedColor, pc.tabImages[1].color);
+        Assert.True(pressed == 1 && OfficeView.IsActive);
+        Assert.True(hint.hintPanel.activeSelf && hint.hintText.text.Contains("Use"));
+    }
+
+    [Fact]
     public void ClickingWorksEachDevice()
     {
         var player = Player();

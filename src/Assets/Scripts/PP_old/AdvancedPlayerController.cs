@@ -685,6 +685,12 @@ public class AdvancedPlayerController : MonoBehaviour
         returnBodyRotation = transform.rotation;
         returnCameraRotation = playerCamera.localRotation;
 
+        if (currentComputer != null)
+        {
+            currentComputer.SetInputActive(false);
+            currentComputer = null;
+        }
+
         if (targetPoint.linkedComputer != null)
         {
             currentComputer = targetPoint.linkedComputer;
@@ -851,12 +857,42 @@ public class AdvancedPlayerController : MonoBehaviour
             currentChairObject = previousChair;
             inspectionAnchorRotation = previousAnchor;
             currentView = previousView;
+            OfficeView.IsActive = true;
+
+            // Předchozí pohled znovu zapne svá tlačítka a PC
+            activeButtons = previousView.linkedButtons;
+            if (activeButtons != null)
+            {
+                foreach (var b in activeButtons)
+                {
+                    if (b != null) b.SetKeyboardInput(true);
+                }
+            }
+
+            if (previousView.linkedComputer != null)
+            {
+                currentComputer = previousView.linkedComputer;
+                currentComputer.SetInputActive(true);
+            }
 
             inspectionYaw = previousYaw;
             xRotation = previousXRotation;
 
-            Cursor.lockState = CursorLockMode.Locked;
-            Cursor.visible = false;
+            if (currentInteractionType == InteractionType.Screen_UI)
+            {
+                Cursor.lockState = CursorLockMode.None;
+                Cursor.visible = true;
+                if (crosshairObject != null) crosshairObject.SetActive(false);
+                if (HintManager.Instance != null)
+                    HintManager.Instance.ShowHint("<sprite=1> Use\n<sprite=2> Exit");
+            }
+            else
+            {
+                Cursor.lockState = CursorLockMode.Locked;
+                Cursor.visible = false;
+                if (HintManager.Instance != null)
+                    HintManager.Instance.ShowHint("<sprite=0> Interaction\n<sprite=1> Use\n<sprite=2> Exit");
+            }
 
             returnPosition = walkStartPosition;
             returnBodyRotation = walkStartBodyRotation;
