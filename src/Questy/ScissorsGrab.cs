@@ -52,9 +52,8 @@ public class ScissorsGrab : MonoBehaviour
             if (!isInHand)
             {
                 Ray ray = new Ray(playerCamera.transform.position, playerCamera.transform.forward);
-                int interactionLayerMask = ~(1 << 2); 
 
-                if (Physics.Raycast(ray, out RaycastHit hit, interactionDistance, interactionLayerMask, QueryTriggerInteraction.Collide))
+                if (Physics.Raycast(ray, out RaycastHit hit, interactionDistance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Collide))
                 {
                     if (hit.collider.gameObject == gameObject)
                     {
@@ -74,9 +73,8 @@ public class ScissorsGrab : MonoBehaviour
                 if (InventoryManager.instance != null && InventoryManager.instance.activeSlot != 2) return;
 
                 Ray ray = new Ray(playerCamera.transform.position, playerCamera.transform.forward);
-                int layerMask = ~(1 << 2);
 
-                if (Physics.Raycast(ray, out RaycastHit hit, interactionDistance, layerMask, QueryTriggerInteraction.Collide))
+                if (Physics.Raycast(ray, out RaycastHit hit, interactionDistance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Collide))
                 {
                     ScissorsSocket socket = hit.collider.GetComponent<ScissorsSocket>();
                     if (socket != null && socket.targetEmpty != null)

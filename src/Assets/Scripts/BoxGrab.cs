@@ -56,9 +56,8 @@ public class BoxGrab : MonoBehaviour
         {
             Ray ray = new Ray(playerCamera.transform.position, playerCamera.transform.forward);
             RaycastHit hit;
-            int mask = ~(1 << 2); 
 
-            if (Physics.Raycast(ray, out hit, interactionDistance, mask, QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(ray, out hit, interactionDistance, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
             {
                 if (!isInHand && hit.collider.gameObject == this.gameObject)
                 {
