@@ -135,8 +135,8 @@ public class StoreManager : MonoBehaviour
 
                 UpdateUI();
                 
-                string categoryToRefres = selectedItem.isMachine ? "Machine" : (selectedItem.isDecoration ? "Decoration" : "Upgrade");
-                ShowCategory(categoryToRefres);
+                string categoryToRefresh = selectedItem.isMachine ? "Machine" : (selectedItem.isDecoration ? "Decoration" : "Upgrade");
+                ShowCategory(categoryToRefresh);
             }
             else 
                 Debug.LogError("Chyba: Objekt " + selectedItem.sceneObjectName + " nenalezen nebo chybí deliveryPoints!");
