@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public enum InteractionType : int
+public enum InteractionType
 {
     Chair_View = 0,
     Screen_UI = 1
