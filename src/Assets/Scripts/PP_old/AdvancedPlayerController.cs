@@ -792,11 +792,6 @@ public class AdvancedPlayerController : MonoBehaviour
         if (HintManager.Instance != null) HintManager.Instance.HideHint();
         OfficeView.IsActive = false;
 
-        if(currentComputer != null)
-        {
-            OfficeView.IsActive = false;
-        }
-
         if (currentComputer != null)
         {
             currentComputer.SetInputActive(false);
