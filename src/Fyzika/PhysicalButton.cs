@@ -9,7 +9,7 @@ public class PhysicalButton : MonoBehaviour
     public Key shortcutKey; 
     
     [Header("Nastavení Směru")]
-    public Vector3 pressDirection = new Vector3(0, -1, 0); // Standard: Jede dolů (-Y)
+    public Vector3 pressDirection = Vector3.down; // Standard: Jede dolů (-Y)
 
     [Header("Animace pohybu")]
     public float pressDepth = 0.02f;

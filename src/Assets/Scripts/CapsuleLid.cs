@@ -4,7 +4,7 @@ using System.Collections;
 public class CapsuleLid : MonoBehaviour
 {
     [Header("Nastavení")]
-    public Vector3 rotationAxis = new Vector3(1, 0, 0); 
+    public Vector3 rotationAxis = Vector3.right; 
     public float openAngle = 120f;
     public float animationSpeed = 5f;
 

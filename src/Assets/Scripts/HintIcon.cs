@@ -6,7 +6,7 @@ public class HintIcon : MonoBehaviour
     public Transform playerCamera;
 
     [Tooltip("Pokud ikonka leží nebo je křivě, zkus sem napsat např. X = 90 nebo -90")]
-    public Vector3 rotationOffset = new Vector3(0, 0, 0); 
+    public Vector3 rotationOffset = Vector3.zero; 
 
     [Header("Levitace (Poskakování)")]
     public float bobSpeed = 4f;     

@@ -11,7 +11,7 @@ public class SimplePrinter : MonoBehaviour
     public AudioSource audioSource;
 
     [Header("Směr a Vzdálenost (Lokální)")]
-    public Vector3 moveDirection = new Vector3(1f, 0f, 0f); // Např. X = 1
+    public Vector3 moveDirection = Vector3.right; // Např. X = 1
     public float printDistance = 0.3f; // Vzdálenost, o kterou se papír posune z výchozí pozice
 
     public float printSpeed = 0.1f;

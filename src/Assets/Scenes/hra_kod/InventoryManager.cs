@@ -154,7 +154,7 @@ public class InventoryManager : MonoBehaviour
         slot1Obj = obj3D;
         if (uiAudioSource != null && pickUpSound != null) uiAudioSource.PlayOneShot(pickUpSound);
         smallSlotIcon.sprite = actualFriendIcon;
-        smallSlotIcon.color = new Color(1f, 1f, 1f, 1f); 
+        smallSlotIcon.color = Color.white; 
         // Gekon je v úschovně, takže rovnou inactiveScale
         AnimateSlot(smallSlotRect, smallSlotCanvasGroup, ref smallSlotCoroutine, true, smallSlotStartPos, inactiveScale);
     }

@@ -3,7 +3,7 @@ using UnityEngine;
 public class MicrowaveDoor : MonoBehaviour
 {
     [Header("Nastavení")]
-    public Vector3 closedAngle = new Vector3(0, 0, 0);
+    public Vector3 closedAngle = Vector3.zero;
     public Vector3 openAngle = new Vector3(0, 90, 0);
 
     public float speed = 5f;
