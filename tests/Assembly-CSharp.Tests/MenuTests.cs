@@ -241,14 +241,14 @@ public class MenuTests : Scene
         hover.OnPointerExit(Pointer);
         Run(hover.transitionDuration + 0.02f);
         Assert.Equal(hover.defaultImageColor, hover.buttonImage.color);
-        Time.timeScale = 1f;
 
-        hover.OnPointerClick(Pointer);
+        hover.OnPointerClick(Pointer); // still paused: the pulse fades back on unscaled time
         var temp = GameObject.Find("TempClickAudio");
         Assert.Equal(new[] { hover.clickSound }, temp.GetComponent<AudioSource>().played);
         Assert.Equal(hover.clickImagePulseColor, hover.buttonImage.color);
         Run(0.1f + hover.clickFadeBackDuration + 0.04f);
         Assert.Equal(hover.hoverImageColor, hover.buttonImage.color);
+        Time.timeScale = 1f;
         hover.OnPointerExit(Pointer);
         Run(hover.transitionDuration + 0.02f);
         hover.OnPointerEnter(Pointer);
@@ -262,7 +262,7 @@ public class MenuTests : Scene
         SceneManager.LoadScene("Sector");
         Step();
         Assert.True(hover == null && temp != null);
-        Run(2f);
+        Run(3f);
         Assert.True(temp == null);
     }
 

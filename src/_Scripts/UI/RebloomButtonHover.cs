@@ -93,7 +93,7 @@ public class RebloomButtonHover : MonoBehaviour, IPointerEnterHandler, IPointerE
         if (buttonImage != null) buttonImage.color = clickImagePulseColor;
         if (buttonText != null) buttonText.color = clickTextPulseColor;
 
-        yield return new WaitForSeconds(0.1f);
+        yield return new WaitForSecondsRealtime(0.1f);
 
         Color startImageColor = buttonImage != null ? buttonImage.color : clickImagePulseColor;
         Color startTextColor = buttonText != null ? buttonText.color : clickTextPulseColor;
