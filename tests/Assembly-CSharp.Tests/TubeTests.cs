@@ -41,6 +41,9 @@ public class TubeTests : Scene
         Host.PressMouse(1); Host.Step();
         Host.ReleaseMouse(1); Host.Run(capsule.snapDuration);
         Assert.False(capsule.isSnapped || capsule.transform.position == holder.transform.position);
+        Assert.True(capsule.transform.position.y < 1.5f); // no holder near: it falls
+        capsule.transform.position = new Vector3(0f, 1.6f, 2f); // picked up and put back on the table
+        capsule.GetComponent<Rigidbody>().linearVelocity = Vector3.zero;
         Host.PressMouse(1); Host.Step();
         Assert.True(capsule.isDragging);
         Host.SetMousePosition(new Vector2(1160f, 540f));

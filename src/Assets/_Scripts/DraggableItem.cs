@@ -193,6 +193,10 @@ public class DraggableItem : MonoBehaviour
         {
             StartCoroutine(SnapToTargetBezier(activeHolder));
         }
+        else
+        {
+            rb.useGravity = true;
+        }
     }
 
     public void Eject(Vector3 forceVector)
