@@ -60,6 +60,22 @@ public class TubeTests : Scene
         Assert.True(capsule.GetComponent<Rigidbody>().isKinematic);
     }
 
+    [Fact]
+    public void ACapsuleDraggedIntoTheTopHolderLeavesThePlayersHand()
+    {
+        Player();
+        var top = Add<TopTubeHolder>("TopHolder", new Vector3(0f, 2f, 2f));
+        var box = top.GetComponent<BoxCollider>();
+        box.isTrigger = true; box.size = new Vector3(0.3f, 0.3f, 0.3f);
+        var capsule = Capsule(new Vector3(0f, 1.6f, 2f));
+        Host.SetMousePosition(new Vector2(960f, 540f));
+        Host.PressMouse(1); Host.Step();
+        Host.SetMousePosition(new Vector2(960f, 740f));
+        Host.Run(0.5f);
+        Assert.False(capsule.isDragging);
+        Assert.True(capsule.transform.rotation == top.transform.rotation);
+    }
+
     // The tube (its capsule holder inside) with its door in front of the player, and the top holder above.
     static (PneumaticTube tube, TubeDoor door, TopTubeHolder top) Tube()
     {

@@ -49,6 +49,7 @@ public class TopTubeHolder : MonoBehaviour
         item.transform.position = transform.position;
         item.transform.rotation = transform.rotation;
         item.isSnapped = true;
+        item.isDragging = false;
 
         Debug.Log("Kapsle zachycena nahoře!");
     }
