@@ -58,6 +58,13 @@ public class TubeTests : Scene
         Host.Run(capsule.snapDuration);
         Assert.True(capsule.transform.position == holder.transform.position);
         Assert.True(capsule.GetComponent<Rigidbody>().isKinematic);
+
+        // Grabbed again while the snap is still in flight: the snap stops and the drag goes on.
+        capsule.StartDrag(); Host.PressMouse(1); Host.Step();
+        Host.ReleaseMouse(1); Host.Run(capsule.snapDuration / 2f);
+        capsule.StartDrag();
+        Host.Run(capsule.snapDuration);
+        Assert.True(capsule.isDragging && !capsule.GetComponent<Rigidbody>().isKinematic);
     }
 
     [Fact]

@@ -110,6 +110,7 @@ public class DraggableItem : MonoBehaviour
     {
         Debug.Log("Pokus o chycení kapsle...");
 
+        StopAllCoroutines();
         isSnapped = false;
         isDragging = true;
 
